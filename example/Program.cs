@@ -48,7 +48,7 @@ foreach (var place in new[] { goblin, boar, chief })
 
 // The player opens the book and reads each creature's page.
 World.PressKey(KeyCode.F7);
-World.Labels("Creatures").Prepend(World.Labels("Title")[0]).ToList().ForEach(Console.WriteLine);
+World.Labels("Title").Concat(World.Labels("Creatures")).ToList().ForEach(Console.WriteLine);
 for (var row = 0; row < World.Labels("Creatures").Count; row++)
 {
     Hud.instance.m_rootObject.GetComponentsInChildren<Button>()[row].onClick.Invoke();

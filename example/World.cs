@@ -2,6 +2,7 @@
 // stand-in game with a network, a HUD and a local player. The tests play through it too.
 using System.Reflection;
 using BepInEx;
+using HarmonyLib;
 using TMPro;
 using UnityEngine;
 
@@ -29,6 +30,8 @@ public static class World
         Frame.Unload();
         var plugin = Assembly.Load("MonsterCompendium").GetTypes()
             .First(type => type.GetCustomAttribute<BepInPlugin>() != null);
+        // As in a new game process, no patch stays from a plug-in loaded before.
+        new Harmony(nameof(World)).UnpatchAll(plugin.GetCustomAttribute<BepInPlugin>().GUID);
         new GameObject("BepInEx_Manager").AddComponent(plugin);
         new Localization().SetupLanguage(language, Words.ToDictionary(word => word.Key,
             word => language == "French" ? word.Value.French : word.Value.English));

@@ -24,7 +24,8 @@ internal sealed class Book
     public Book(Catalog catalog, Creature chosen)
     {
         this.catalog = catalog;
-        Chosen = chosen;
+        // Opening keeps the last chosen creature, or starts at the first one.
+        Chosen = chosen ?? catalog.Known.FirstOrDefault();
         var hud = Hud.instance.m_rootObject.transform;
         style = hud.GetComponentInChildren<TMP_Text>(true);
         // Centred on the HUD, with the book texture behind it.
@@ -39,7 +40,7 @@ internal sealed class Book
         page = new BookScroll(BookUi.Place("Page", root, 370f, 84f, 490f, 500f), 490f, true, 30f);
         var top = ShowList();
         ShowPage(true);
-        if (Chosen != null && !list.Shows(top, RowHeight))
+        if (!list.Shows(top, RowHeight))
             list.Content.anchoredPosition = new Vector2(0f, top);
     }
 
