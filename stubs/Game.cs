@@ -125,7 +125,6 @@ public sealed class Inventory
 {
     private readonly List<ItemDrop.ItemData> m_inventory = new();
 
-    public void AddItem(ItemDrop.ItemData item) => m_inventory.Add(item);
     public List<ItemDrop.ItemData> GetAllItems() => m_inventory;
 }
 

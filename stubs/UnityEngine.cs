@@ -62,7 +62,6 @@ namespace UnityEngine
         private readonly List<Component> components = new();
         public bool activeSelf { get; private set; } = true;
         public Transform transform { get; private set; }
-        public GameObject gameObject => this;
 
         public bool activeInHierarchy =>
             activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
@@ -132,11 +131,7 @@ namespace UnityEngine
         public T GetComponentInParent<T>() => gameObject.GetComponentInParent<T>();
     }
 
-    public class Behaviour : Component
-    {
-    }
-
-    public class MonoBehaviour : Behaviour
+    public class MonoBehaviour : Component
     {
     }
 
@@ -145,7 +140,6 @@ namespace UnityEngine
         internal readonly List<Transform> children = new();
         public Transform parent { get; private set; }
         public Vector3 position { get; set; }
-        public int childCount => children.Count;
 
         public void SetParent(Transform value, bool worldPositionStays = true)
         {
@@ -262,7 +256,7 @@ namespace UnityEngine
     {
     }
 
-    public enum KeyCode { None, Escape, F7 }
+    public enum KeyCode { None, F7 }
 
     public static class Input
     {
