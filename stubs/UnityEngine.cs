@@ -39,6 +39,11 @@ namespace UnityEngine
         {
             foreach (var behaviour in Behaviours.ToArray())
                 if (behaviour && behaviour.gameObject.activeInHierarchy) Call(behaviour, "Update");
+            End();
+        }
+
+        private static void End()
+        {
             foreach (var value in Doomed.ToArray())
             {
                 if (value is GameObject gameObject) gameObject.Remove();
@@ -53,7 +58,7 @@ namespace UnityEngine
         public static void Unload()
         {
             foreach (var behaviour in Behaviours) Object.Destroy(behaviour.gameObject);
-            Run();
+            End();
         }
     }
 
