@@ -53,7 +53,7 @@ internal sealed class BookScroll
         BookUi.Fill(thumb, 0f, 0f, 0f, 0f);
         // Copies the style scrollbar's handle look when one is given. Otherwise default colours
         // are used.
-        var thumbImage = style && (Object)style.targetGraphic is Image graphic
+        var thumbImage = style && style.targetGraphic is Image graphic
             ? graphic : null;
         var thumbGraphic = BookUi.Image(
             thumb,

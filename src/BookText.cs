@@ -59,7 +59,7 @@ internal static class BookText
     {
         var name = CreatureNames.Words(animation);
         if (!damage.HasValue) return $"{name} ({Label("damage type unknown", "type de dégâts inconnu")})";
-        var types = (int)damage.Value == 0
+        var types = damage.Value == 0
             ? Label("no direct damage", "sans dégâts directs")
             : string.Join(", ", AttackDamage.Components(damage.Value)
                 .Select(type => DamageType(type.ToString())));
