@@ -66,10 +66,9 @@ internal static class AttackDamage
                     return direct.Value | weaponSpawned.Value;
                 return null;
             case Attack.AttackType.Area:
-                HitData.DamageType? special = primary;
                 var specialEffect = TriggerDamage(attack, weapon, visited);
                 if (specialEffect.HasValue)
-                    return special | specialEffect.Value;
+                    return primary | specialEffect.Value;
                 return null;
             case Attack.AttackType.Projectile:
                 // With no ammo type, the attack's own projectile carries the weapon damage.

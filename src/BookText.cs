@@ -11,8 +11,7 @@ internal static class BookText
     /// </summary>
     public static string Label(string english, string french)
     {
-        var localization = Localization.instance;
-        return localization?.GetSelectedLanguage() == "French" ? french : english;
+        return Localization.instance?.GetSelectedLanguage() == "French" ? french : english;
     }
 
     public static string Title => Label("Monster compendium", "Bestiaire");

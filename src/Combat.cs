@@ -109,8 +109,7 @@ internal static class Combat
 
         var routing = ZRoutedRpc.instance;
         var attackerId = attacker.GetZDOID();
-        var ownerValue = ZDOMan.instance?.GetZDO(attackerId)?.GetOwner();
-        var owner = ownerValue ?? 0L;
+        var owner = ZDOMan.instance?.GetZDO(attackerId)?.GetOwner() ?? 0L;
         // Nothing is sent when the owner is unknown or is this peer.
         if (routing == null || owner == 0L || owner == ZNet.GetUID())
         {
