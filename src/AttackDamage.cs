@@ -99,10 +99,10 @@ internal static class AttackDamage
                 return candidates.Length == 1 ? candidates[0] : null;
             // Only trigger effects count here. The weapon's own damage is not added.
             case Attack.AttackType.None:
-                var overTrigger = EffectDamage(attack.m_triggerEffect, visited);
-                var overWeapon = EffectDamage(weapon.m_shared.m_triggerEffect, visited);
-                return overTrigger.HasValue && overWeapon.HasValue
-                    ? overTrigger.Value | overWeapon.Value
+                var attackEffect = EffectDamage(attack.m_triggerEffect, visited);
+                var weaponEffect = EffectDamage(weapon.m_shared.m_triggerEffect, visited);
+                return attackEffect.HasValue && weaponEffect.HasValue
+                    ? attackEffect.Value | weaponEffect.Value
                     : null;
             default:
                 return null;
