@@ -126,12 +126,7 @@ internal static class BookUi
         // 2x2 is a placeholder; LoadImage resizes the texture to the image. Passing true marks it
         // non-readable after upload.
         var texture = new Texture2D(2, 2, TextureFormat.RGBA32, false);
-        typeof(ImageConversion)
-            .GetMethod(
-                "LoadImage",
-                new[] { typeof(Texture2D), typeof(byte[]), typeof(bool) }
-            )!
-            .Invoke(null, new object[] { texture, data, true });
+        ImageConversion.LoadImage(texture, data, true);
         return texture;
     }
 }
